@@ -252,7 +252,7 @@ public class CACubeScript : MonoBehaviour
             {
                 for (int j = 0; j < Interaction.CArules.Length; j++)
                 {
-                    if (cells[cells.Length + maxDepth - i - 2] * 4 + cells[cells.Length - i] * 2 + cells[(cells.Length - (i - 1))] == j)
+                    if (cells[cells.Length + maxDepth - i - 2] * 4 + cells[cells.Length - i - 1] * 2 + cells[(cells.Length - (i))] == j)
                     {
                         cells[(cells.Length - (maxDepth + i + 1))] = Interaction.CArules[j];
                     }
@@ -335,7 +335,7 @@ public class CACubeScript : MonoBehaviour
             {
                 for (int j = 0; j < Interaction.CArules.Length; j++)
                 {
-                    if (cells[cells.Length + maxDepth - i - 2] * 4 + cells[cells.Length - i] * 2 + cells[(cells.Length - (i - 1))] == j)
+                    if (cells[cells.Length + maxDepth - i - 2] * 4 + cells[cells.Length - i - 1] * 2 + cells[(cells.Length - (i))] == j)
                     {
                         cells[(cells.Length - (maxDepth + i + 1))] = Interaction.CArules[j];
                     }

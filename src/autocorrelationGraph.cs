@@ -36,7 +36,7 @@ public class autocorrelationGraph : MonoBehaviour
     }
 
     /// <summary>
-    /// Every call to doTheArt can raise graphZoom by at most one, and only pressedReset sets it
+    /// Every call to doTheArt raises graphZoom until the graph fits, and only pressedReset sets it
     /// back to 1.
     /// </summary>
     private int graphZoom = 1;
@@ -60,7 +60,7 @@ public class autocorrelationGraph : MonoBehaviour
 
 
         // extend the x axis to screen length
-        if (3*results.Length/graphZoom > imageWidth - 50)
+        while (3*results.Length/graphZoom > imageWidth - 50)
         {
             // graphZoom adds more results to one pixel
             graphZoom++;
