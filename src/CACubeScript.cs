@@ -202,8 +202,8 @@ public class CACubeScript : MonoBehaviour
 
             for (int i = 0; i < sum.Length; i++)
             {
-                // Shares are rounded to two decimals, for example 37 of 120 gives 0.31.
-                sum[i].text = "" + ((Mathf.Round((float)sums[i] / generatedNumbers * 100) / 100));
+                // Shares are rounded to two decimals, for example 37 of 120 gives 0.31; with none counted yet they are 0.
+                sum[i].text = "" + (generatedNumbers == 0 ? 0 : (Mathf.Round((float)sums[i] / generatedNumbers * 100) / 100));
             }
         }
         else

@@ -56,6 +56,12 @@ public class autocorrelationGraph : MonoBehaviour
     /// </summary>
     private void doTheArt()
     {
+        // the texture and sprite of the last press are freed before new ones are made
+        if (texture != null)
+        {
+            Destroy(image.GetComponent<Image>().sprite);
+            Destroy(texture);
+        }
         texture = new Texture2D(imageWidth, imageHeight, TextureFormat.RGBA32, false);
 
 
@@ -127,7 +133,7 @@ public class autocorrelationGraph : MonoBehaviour
             // on the same object.
             input = this.GetComponent<CACubeScript>().autocorrInput;
 
-            Debug.Log(input[0]);
+            Debug.Log(input.FirstOrDefault());
 
             generateArt();
             var inputArray = input.ToArray();
@@ -184,7 +190,7 @@ public class autocorrelationGraph : MonoBehaviour
 
 
             // the denominator for each function step
-            for(int i = k; i < inputArray.Length - k; i++)
+            for(int i = 0; i < inputArray.Length; i++)
             {
                 sum2 += Mathf.Pow((inputArray[i] - average1), 2);
             }

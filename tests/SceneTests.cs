@@ -225,6 +225,10 @@ public class SceneTests
         Run("press buttonPressed");
         Assert.False(Graph.image.GetComponent<Image>().enabled);
         Assert.False(Graph.text.enabled);
+
+        // under rule 16 a lone seed comes back every 36 generations, a correlation no lag may score above 1
+        Run("click 4 53", "click 8 53", "click 12 53", "press Reset", "click 18 49", "frames 120", "press buttonPressed");
+        Assert.InRange(Graph.results.Skip(1).Max(), 0.5f, 1f);
     }
 
     [Fact]

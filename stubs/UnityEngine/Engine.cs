@@ -30,6 +30,11 @@ namespace UnityEngine
             clone.transform = clone.GetComponent<Transform>();
             return (T)clone.components[source.components.IndexOf(original)];
         }
+
+        /// <summary>Nothing to free: textures and sprites live in managed memory here.</summary>
+        public static void Destroy(Object obj)
+        {
+        }
     }
 
     public class GameObject : Object

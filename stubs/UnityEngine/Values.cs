@@ -58,7 +58,7 @@ namespace UnityEngine
     }
 
     /// <summary>A coordinate outside the texture wraps around, as a repeating texture does.</summary>
-    public class Texture2D
+    public class Texture2D : Object
     {
         readonly Color[] pixels;
 
@@ -84,7 +84,7 @@ namespace UnityEngine
         int Index(int x, int y) => (y % height + height) % height * width + (x % width + width) % width;
     }
 
-    public class Sprite
+    public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
 
