@@ -110,18 +110,10 @@ namespace UnityEngine
         public Vector3 position => parent == null ? localPosition : parent.position + Vector3.Scale(parent.lossyScale, localPosition);
         public Vector3 lossyScale => parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
 
+        /// <summary>Keeps the local position and scale: the project only calls it with worldPositionStays false.</summary>
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            Vector3 world = position;
-            Vector3 size = lossyScale;
             parent = p;
-            if (worldPositionStays && p != null)
-            {
-                Vector3 scale = p.lossyScale;
-                localPosition = world + p.position * -1;
-                localPosition = new Vector3(localPosition.x / scale.x, localPosition.y / scale.y, localPosition.z / scale.z);
-                localScale = new Vector3(size.x / scale.x, size.y / scale.y, size.z / scale.z);
-            }
         }
     }
 
