@@ -203,7 +203,7 @@ public class CACubeScript : MonoBehaviour
             for (int i = 0; i < sum.Length; i++)
             {
                 // Shares are rounded to two decimals, for example 37 of 120 gives 0.31; with none counted yet they are 0.
-                sum[i].text = "" + (generatedNumbers == 0 ? 0 : (Mathf.Round((float)sums[i] / generatedNumbers * 100) / 100));
+                sum[i].text = "" + (generatedNumbers == 0 ? 0 : (Mathf.Round(sums[i] / generatedNumbers * 100) / 100));
             }
         }
         else
@@ -293,7 +293,7 @@ public class CACubeScript : MonoBehaviour
 
             for (int j = 0; j < sum.Length; j++)
             {
-                sum[j].text = "" + ((Mathf.Round((float)sums[j] / generatedNumbers * 100) / 100));
+                sum[j].text = "" + ((Mathf.Round(sums[j] / generatedNumbers * 100) / 100));
             }
         }
         else
