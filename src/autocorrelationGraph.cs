@@ -136,8 +136,7 @@ public class autocorrelationGraph : MonoBehaviour
             Debug.Log(input.FirstOrDefault());
 
             generateArt();
-            var inputArray = input.ToArray();
-            AutocorrelationFunction(inputArray);
+            AutocorrelationFunction(input.ToArray());
             doTheArt();
             text.text = "" + input.Count;
             Debug.Log("AUTOCORR DONE!");
@@ -201,8 +200,7 @@ public class autocorrelationGraph : MonoBehaviour
         }
 
         // conversion from list to array
-        float[] asArray = result.ToArray();
-        results = asArray;
+        results = result.ToArray();
         
     }
 
